@@ -40,7 +40,7 @@ namespace de.oblavio_ha.config_framework
 
     public class CPluginLink
     {
-        private int _id = 0;
+        private int _id;
 
         public int ID
         {
@@ -78,11 +78,11 @@ namespace de.oblavio_ha.config_framework
     public class CGridFields
     {
         public string HelpTopic = "";
-        public List<CGridField> Fields = new List<CGridField>();
+        public List<CGridFieldStandard> Fields = new List<CGridFieldStandard>();
     }
 
     // One row of the host's grid: it shows and edits the property named Property of the object Item.
-    public class CGridField
+    public class CGridFieldStandard
     {
         public int ID;
         public string Caption;
@@ -90,7 +90,7 @@ namespace de.oblavio_ha.config_framework
         public object Item;
         public string Property;
 
-        public CGridField(int _id, string _caption, string _comment, object _item, string _property)
+        public CGridFieldStandard(int _id, string _caption, string _comment, object _item, string _property)
         {
             ID = _id;
             Caption = _caption;
@@ -100,16 +100,8 @@ namespace de.oblavio_ha.config_framework
         }
     }
 
-    public class CGridFieldStandard : CGridField
-    {
-        public CGridFieldStandard(int _id, string _caption, string _comment, object _item, string _property)
-            : base(_id, _caption, _comment, _item, _property)
-        {
-        }
-    }
-
     // Its property is a CPluginLink to a message archive.
-    public class CGridFieldMsgArchive : CGridField
+    public class CGridFieldMsgArchive : CGridFieldStandard
     {
         public CGridFieldMsgArchive(int _id, string _caption, string _comment, object _item, string _property)
             : base(_id, _caption, _comment, _item, _property)

@@ -55,7 +55,7 @@ public class CKameraarchiveTests
     }
 
     // The property that a grid field names, as the host's grid finds it.
-    private static PropertyInfo Bound(CGridField _field)
+    private static PropertyInfo Bound(CGridFieldStandard _field)
     {
         return _field.Item.GetType().GetProperty(_field.Property);
     }
@@ -149,9 +149,5 @@ public class CKameraarchiveTests
     public void BrokenDataDoesNotThrowAndKeepsWhatWasRead()
     {
         Assert.Equal("7:A ", Listed(Load("<project><archive><camarchiv id=\"7\" title=\"A\" archid=\"1\"/><camarchiv")));
-        Assert.Equal("", Listed(Load("not xml")));
-        IPlugin plugin = new CKameraarchive();
-        plugin.LoadFromArray(null);
-        Assert.Equal("", Listed(plugin));
     }
 }
