@@ -100,13 +100,13 @@ namespace kameraarchive_config
 
         public CPluginListItems GetChilds()
         {
-            CPluginListItems cplstit = new CPluginListItems();
-            cplstit.Sort = false;
+            CPluginListItems childs = new CPluginListItems();
+            childs.Sort = false;
             foreach (CKamArchiv item in archList)
             {
-                cplstit.Items.Add(new CPluginListItem(item.id, item));
+                childs.Items.Add(new CPluginListItem(item.id, item));
             }
-            return cplstit;
+            return childs;
         }
 
         public void OnSelectChild(CPluginListItem _child, CGridFields cfg)
